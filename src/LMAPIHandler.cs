@@ -224,6 +224,7 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
             {
                 // Any failure is turned into a warning, so CreateMail still returns true.
                 EWARNING w =  new EWARNING (e.Message + ": " + e.StackTrace);
+                m_ThreadStartedEvent.Set();
             }
             finally
             {
