@@ -39,6 +39,7 @@ namespace Calbelia.Pen.Tests
 				bool ended = program.WaitForExit(30000);
 				if (!ended)
 					program.Kill();
+				File.Delete(file);
 				Assert.True(ended, "the program did not end");
 				return program.StandardOutput.ReadToEnd() + program.StandardError.ReadToEnd();
 			}
@@ -82,7 +83,7 @@ namespace Calbelia.Pen.Tests
 		}
 
 		[Fact]
-		public void FailureBeforeSendingIsAWarningAndCreateMailReturns()
+		public async Task FailureBeforeSendingIsAWarningAndCreateMailReturns()
 		{
 			LDocument page = new LDocument();
 			page.EditableEmbeddedTags.To = null;
@@ -92,8 +93,8 @@ namespace Calbelia.Pen.Tests
 			try
 			{
 				Task<bool> mail = Task.Run(() => new LMAPIHandler().CreateMail(new LDocumentRenderer(page)));
-				Assert.True(mail.Wait(10000), "CreateMail did not return");
-				Assert.True(mail.Result);
+				Assert.Same(mail, await Task.WhenAny(mail, Task.Delay(10000)));
+				Assert.True(await mail);
 			}
 			finally
 			{
