@@ -168,27 +168,29 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
                     // wanted.
                     m_MapiMessage.szNoteText = "   ";
                 }
+                int iFileCount = 0;
                 for ( int i = 0; i < m_slPenDocument.Count; i++ )
                 {
                     try
                     {
-                        // A failed image creation is swallowed and Path keeps its previous value,
-                        // so that page can reuse the prior page's path (or an empty one for the
-                        // first page).
+                        // A failed image creation is swallowed and Path is null, so that page is
+                        // left out of the attachments.
                         Path = LImageHelper.CreateTemporaryImage((LDocumentRenderer)m_slPenDocument.GetByIndex(i) );
                     }
                     catch 
                     {
+                        Path = null;
                     }
 
                     // add image to email attachment.
                     if ( Path != null )
                     {
-                        AttachmentHolder[i].Flags = 0;
-                        AttachmentHolder[i].lpFileType = null;
-                        AttachmentHolder[i].szFileName = System.IO.Path.GetFileName(Path);
-                        AttachmentHolder[i].szPathName = Path;
-                        AttachmentHolder[i].Reserved = 0;
+                        AttachmentHolder[iFileCount].Flags = 0;
+                        AttachmentHolder[iFileCount].lpFileType = null;
+                        AttachmentHolder[iFileCount].szFileName = System.IO.Path.GetFileName(Path);
+                        AttachmentHolder[iFileCount].szPathName = Path;
+                        AttachmentHolder[iFileCount].Reserved = 0;
+                        iFileCount++;
                     }
                 }
 
@@ -196,7 +198,7 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
                 m_MapiMessage.Flags = 0;
 
                 //Attachments
-                m_MapiMessage.nFileCount = m_slPenDocument.Count; // attachment contents size
+                m_MapiMessage.nFileCount = iFileCount; // attachment contents size
                 m_MapiMessage.lpFiles = AttachmentHolder;
 
                 m_MapiMessage.lpOriginator = null;
@@ -211,14 +213,6 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
                 //Send our message off, cross your fingers
                 ExtendedMapi.MAPISendMail(m_iMapiSession, 0, m_MapiMessage,
                     8, 0, m_ThreadStartedEvent);
-                
-                // Logoff runs only when logon produced a session, and the field is reset so a
-                // later call does not reuse it.
-                if ( m_iMapiSession != 0 )
-                {
-                    ExtendedMapi.MAPILogoff(m_iMapiSession, 0, 1, 0 );
-                    m_iMapiSession = 0;
-                }
             }
             catch(Exception e)
             {
@@ -228,6 +222,14 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
             }
             finally
             {
+                // Logoff runs only when logon produced a session, and the field is reset so a
+                // later call does not reuse it.
+                if ( m_iMapiSession != 0 )
+                {
+                    ExtendedMapi.MAPILogoff(m_iMapiSession, 0, 1, 0 );
+                    m_iMapiSession = 0;
+                }
+
                 // Forces collection after the interop call and temporary objects are done.
                 GC.Collect();
             }
