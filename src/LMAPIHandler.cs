@@ -95,7 +95,7 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
                 // are read from it.
                 LDocumentRenderer penDoc = (LDocumentRenderer)m_slPenDocument.GetByIndex(0);
 
-                ExtendedMapi.MAPILogon((int)0, "", "", 1, 0, out m_iMapiSession);
+                ExtendedMapi.MAPILogon(0, "", "", 1, 0, out m_iMapiSession);
 
                 // Get email from document
                 LDocument doc = penDoc.Document;
