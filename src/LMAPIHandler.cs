@@ -217,7 +217,7 @@ namespace Calbelia.Pen.ApplicationHandlers.MAPIHandler
             catch(Exception e)
             {
                 // Any failure is turned into a warning, so CreateMail still returns true.
-                EWARNING w =  new EWARNING (e.Message + ": " + e.StackTrace);
+                new EWARNING (e.Message + ": " + e.StackTrace);
                 m_ThreadStartedEvent.Set();
             }
             finally
